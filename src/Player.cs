@@ -110,8 +110,7 @@ public class Player : MonoBehaviour
 
         // Handle wall interactions
         if (isTouchingWall) {
-            // Running into the wall the player touches is cancelled, which also leaves no push for
-            // a wall jump.
+            // Running into the wall the player touches is cancelled.
             if ((runDirection > 0 && wallDirection == 1) || (runDirection < 0 && wallDirection == -1)) {
                 runDirection = 0;
             }
@@ -174,14 +173,12 @@ public class Player : MonoBehaviour
             isGrounded = false;
         }
         else if (isTouchingWall) {
-            // The horizontal push uses runDirection from before it is turned away from the wall
-            // below.
+            // After a wall jump the player keeps running away from the wall, e.g. wallDirection 1
+            // gives -1, and the push goes that way.
+            runDirection = wallDirection*-1;
             rb.velocity = new Vector2(runDirection * wallJumpHorizontalSpeed, jumpSpeed);
             playerAnimator.SetBool("isJumping", true);
             playerAnimator.SetBool("isOnWall", false);
-            // After a wall jump the player keeps running away from the wall, e.g. wallDirection 1
-            // gives -1.
-            runDirection = wallDirection*-1;
             canDoubleJump = false;
             isTouchingWall = false;
             wallDirection = 0;
