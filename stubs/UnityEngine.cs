@@ -231,8 +231,7 @@ public static class Engine
         {
             foreach (Rigidbody2D body in obj.components.OfType<Rigidbody2D>())
             {
-                Vector3 p = obj.transform.position;
-                obj.transform.position = new Vector3(p.x + body.velocity.x / 60f, p.y + body.velocity.y / 60f, p.z);
+                obj.transform.position += new Vector3(body.velocity.x / 60f, body.velocity.y / 60f, 0);
             }
         }
         foreach (var destroy in destroys.FindAll(d => Time.time >= d.time))
