@@ -12,7 +12,7 @@ public class Scene
     public Player player;
     public Rigidbody2D rb;
     public Animator animator;
-    Dictionary<string, Collider2D> triggers = new Dictionary<string, Collider2D>();
+    Dictionary<string, Collider2D> colliders = new Dictionary<string, Collider2D>();
 
     public static Scene Build()
     {
@@ -34,20 +34,20 @@ public class Scene
         projectile.AddComponent<Rigidbody2D>();
         scene.player.projectilePrefabs = new[] { projectile };
         respawn.DeathBubblesPrefab = new GameObject("DeathBubbles");
-        scene.Trigger("Enemy");
-        scene.Trigger("Trap");
+        scene.Collider("Enemy");
+        scene.Collider("Trap");
         return scene;
     }
 
-    Collider2D Trigger(string tag)
+    Collider2D Collider(string tag)
     {
-        if (!triggers.ContainsKey(tag))
+        if (!colliders.ContainsKey(tag))
         {
             GameObject trigger = new GameObject(tag);
             trigger.tag = tag;
-            triggers[tag] = trigger.AddComponent<Collider2D>();
+            colliders[tag] = trigger.AddComponent<Collider2D>();
         }
-        return triggers[tag];
+        return colliders[tag];
     }
 
     // Runs one command, a frame for each of its steps, and returns the status line.
@@ -90,10 +90,11 @@ public class Scene
                 // The normal points away from the surface; leaving it reports no contacts.
                 Vector2 normal = words[0] == "ground" ? Vector2.up : words[0] == "wall-left" ? Vector2.right : Vector2.left;
                 string phase = new[] { "Enter", "Stay", "Exit" }.First(p => p.ToLower() == words[1]);
-                Collision2D collision = phase == "Exit" ? new Collision2D() : new Collision2D(new ContactPoint2D(normal));
+                Collider2D surface = Collider(words[0]);
+                Collision2D collision = phase == "Exit" ? new Collision2D(surface) : new Collision2D(surface, new ContactPoint2D(normal));
                 return new Action[] { () => body.SendMessage("OnCollision" + phase + "2D", collision) };
             case "trigger":
-                Collider2D other = Trigger(words[1]);
+                Collider2D other = Collider(words[1]);
                 return new Action[] { () => body.SendMessage("OnTriggerEnter2D", other) };
             case "wait":
                 return Enumerable.Repeat<Action>(() => { }, int.Parse(words[1])).ToArray();

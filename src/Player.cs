@@ -24,6 +24,7 @@ public class Player : MonoBehaviour
     private float lastFireTime;
     Rigidbody2D rb;
     Collider2D collider;
+    Collider2D stateCollider; // The collider whose contacts the state was last built from
 
     Vector3 networkPosition;
 
@@ -267,7 +268,10 @@ public class Player : MonoBehaviour
     }
 
     void OnCollisionExit2D(Collision2D collision) {
-        UpdateCollisionState(collision);
+        // Leaving another collider, e.g. a wall while standing on the ground, keeps the state.
+        if (collision.collider == stateCollider) {
+            UpdateCollisionState(collision);
+        }
     }
 
     void OnCollisionStay2D(Collision2D collision) {
@@ -275,10 +279,11 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Each callback rebuilds the state from this one collision's contacts and overwrites the
+    /// Each call rebuilds the state from this one collision's contacts and overwrites the
     /// result.
     /// </summary>
     void UpdateCollisionState(Collision2D collision) {
+        stateCollider = collision.collider;
         bool touchingGround = false;
         bool touchingWall = false;
 

@@ -63,8 +63,9 @@ public class PlayerRespawn : MonoBehaviour
         // Wait for the respawn delay
         yield return new WaitForSeconds(respawnDelay);
 
-        // Reset the player to the starting position
+        // Reset the player to the starting position, at rest
         transform.position = startPosition;
+        rb2d.velocity = Vector2.zero;
         spriteRenderer.enabled = true;
         bubbleRenderer.enabled = true;
         isDead = false;

@@ -173,10 +173,12 @@ public class Animator : Component
 
 public class Collision2D
 {
+    public Collider2D collider;
     public ContactPoint2D[] contacts;
 
-    public Collision2D(params ContactPoint2D[] contacts)
+    public Collision2D(Collider2D collider, params ContactPoint2D[] contacts)
     {
+        this.collider = collider;
         this.contacts = contacts;
     }
 }
@@ -412,6 +414,7 @@ public struct Vector2
     public static Vector2 right => new Vector2(1, 0);
     public static Vector2 left => new Vector2(-1, 0);
     public static Vector2 up => new Vector2(0, 1);
+    public static Vector2 zero => new Vector2(0, 0);
 
     public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
     public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
