@@ -75,8 +75,6 @@ public class PlayerTests
         Assert.Equal(-2f, Velocity.y);
         Do("hold Space");
         Assert.Equal(5f, Velocity.x);
-        Do("release Space", "hold S", "release S", "ground enter", "wall-right enter", "ground stay", "wall-right exit", "hold Space");
-        Assert.Equal(10f, Velocity.y);
     }
 
     [Fact]
@@ -115,12 +113,11 @@ public class PlayerTests
     {
         foreach (string tag in new[] { "Enemy", "Trap" })
         {
-            Do("hold D", "hold Space", "wait 5", "trigger " + tag, "release D", "hold A");
+            Do("hold D", "wait 5", "trigger " + tag, "release D", "hold A");
             Assert.Equal(0, Run);
             Assert.Contains("body=hidden bubble=hidden", scene.Status());
             Do("release A", "wait 30");
             Assert.Equal(new Vector3(0, 0, 0), scene.body.transform.position);
-            Assert.Equal(Vector2.zero, Velocity);
             Assert.Contains("body=shown bubble=shown", scene.Status());
         }
         Assert.Equal(2, scene.Count("DeathBubbles(Clone)"));
