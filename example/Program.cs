@@ -43,9 +43,9 @@ public class Scene
     {
         if (!colliders.ContainsKey(tag))
         {
-            GameObject trigger = new GameObject(tag);
-            trigger.tag = tag;
-            colliders[tag] = trigger.AddComponent<Collider2D>();
+            GameObject tagged = new GameObject(tag);
+            tagged.tag = tag;
+            colliders[tag] = tagged.AddComponent<Collider2D>();
         }
         return colliders[tag];
     }
