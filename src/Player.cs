@@ -42,7 +42,7 @@ public class Player : MonoBehaviour
 
     void Update()
     {
-        playerAnimator.SetFloat("Speed", Mathf.Abs((float)runDirection));
+        playerAnimator.SetFloat("Speed", Mathf.Abs(runDirection));
         Move();
         Jump();
         Stomp();
