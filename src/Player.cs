@@ -118,8 +118,7 @@ public class Player : MonoBehaviour
         }
 
         // Only the horizontal speed is set, so gravity and jumps keep the vertical speed.
-        Vector2 velocity = new Vector2(runDirection * speed, rb.velocity.y);
-        rb.velocity = velocity;
+        rb.velocity = new Vector2(runDirection * speed, rb.velocity.y);
 
         // Wall sliding
         if (isTouchingWall && !isGrounded && rb.velocity.y < 0) {
